@@ -143,6 +143,8 @@ public class GameController : MonoBehaviour
 
     public void UpdateStats()
     {
+        roundsText.text = PlayerPrefs.GetInt("Rounds") + "";
+        moneyText.text = PlayerPrefs.GetInt("Money") + "";
     }
 
     public void Update()

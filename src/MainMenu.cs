@@ -70,7 +70,7 @@ public class MainMenu : MonoBehaviour {
         switch (panel) {
             case MainMenuPanels.Main:
                 return mainPanel;
-            case MainMenuPanels.Arena:
+            case MainMenuPanels.Exit:
                 return exitPanel;
             case MainMenuPanels.Levels:
                 return levelsPanel;

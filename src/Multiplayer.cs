@@ -346,6 +346,7 @@ public class MPMainMenu : MonoBehaviour, IPunCallbacks
 
 	public void JoinToContreteGame()
 	{
+		PhotonNetwork.JoinRoom(roomName.text);
 	}
 
 	public void OnConnectedToMaster()
@@ -889,7 +890,7 @@ public class MPRocketLauncher : Weapon
 		}
 		GameObject o = PoolManager.SpawnObject((GameObject)Resources.Load("Weapons/Rocket"));
 		o.transform.position = shootingPos.position;
-		o.GetComponent<Bullet>().owner = owner.GetComponent<Nickname>();
+		o.GetComponent<MPRocket>().owner = owner.GetComponent<Nickname>();
 
 		Rigidbody2D rigid = o.GetComponent<Rigidbody2D>();
 		Physics2D.IgnoreCollision(rigid.GetComponent<Collider2D>(), GetComponent<Collider2D>());

@@ -18,9 +18,9 @@ public class SettingsEditor : MonoBehaviour {
 
 	public void ChangeEffects() {
 		if (effectToogle.isOn) {
-			PlayerPrefs.SetInt("Effects", 1);
-		} else {
 			PlayerPrefs.SetInt("Effects", 0);
+		} else {
+			PlayerPrefs.SetInt("Effects", 1);
 		}
 	}
 
