@@ -18,6 +18,7 @@ public static class Scenes
     {
         Host.Reset();
         PhotonHost.Reset();
+        garlavio.ad.AdsMaster.Reset();
         Host.NameLayer(playerLayer, "Player");
         Host.NameLayer(weaponLayer, "Weapon");
         Host.NameLayer(groundLayer, "Ground");

@@ -178,7 +178,6 @@ public class MPGame : Photon.MonoBehaviour
 
             if (gameTime >= 30)
             {
-                gameTime = 0;
                 // Only the master ends the round, so the end RPC is sent once.
                 if (PhotonNetwork.isMasterClient)
                 {

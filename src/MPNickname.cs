@@ -44,7 +44,8 @@ public class MPNickname : Photon.MonoBehaviour
         if (charController.isAI)
         {
             // instantiationData[0] is the seat number given at bot spawn.
-            textMesh.text = "Bot " + (int)photonView.instantiationData[0];
+            nickName = "Bot " + (int)photonView.instantiationData[0];
+            textMesh.text = nickName;
             textMesh.color = Color.red;
         }
     }

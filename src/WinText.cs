@@ -50,12 +50,6 @@ public class WinText : MonoBehaviour
 				return "";
 			}
 		}
-		// A bot's MPNickname holds the local player's name; its label is "Bot N" by seat.
-		MPCharacterController controller = winner.GetComponent<MPCharacterController>();
-		if (controller != null && controller.isAI)
-		{
-			return "Bot " + (int)winner.photonView.instantiationData[0];
-		}
 		return winner.GetComponent<MPNickname>().nickName;
 	}
 

@@ -44,11 +44,13 @@ namespace GooglePlayGames
 
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
+            Console.WriteLine("PlayGames: ReportProgress " + achievementID + " " + progress + ": not signed in");
             if (callback != null) callback(false);
         }
 
         public void ReportScore(long score, string board, Action<bool> callback)
         {
+            Console.WriteLine("PlayGames: ReportScore " + board + " " + score + ": not signed in");
             if (callback != null) callback(false);
         }
 

@@ -15,13 +15,9 @@ namespace UnityEngine
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Abs(float f) => Math.Abs(f);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
-        public static int Abs(int i) => Math.Abs(i);
         public static float Min(float a, float b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
-        public static int Min(int a, int b) => a < b ? a : b;
-        public static int Max(int a, int b) => a > b ? a : b;
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     }
@@ -209,18 +205,10 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
         public static Color white => new Color(1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f);
         public static Color red => new Color(1f, 0f, 0f);
-        public static Color green => new Color(0f, 1f, 0f);
         public static Color blue => new Color(0f, 0f, 1f);
         public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
         public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
         public static bool operator !=(Color x, Color y) => !(x == y);
         public override bool Equals(object o) => o is Color c && this == c;
@@ -228,65 +216,11 @@ namespace UnityEngine
         public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
-    public struct GradientColorKey
-    {
-        public Color color;
-        public float time;
-        public GradientColorKey(Color col, float time) { color = col; this.time = time; }
-    }
-
-    public struct GradientAlphaKey
-    {
-        public float alpha;
-        public float time;
-        public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
-    }
-
+    // The game never gives a gradient keys (it only colours Debug.DrawLine, which draws nothing): white.
     [Serializable]
     public class Gradient
     {
-        public GradientColorKey[] colorKeys = new GradientColorKey[0];
-        public GradientAlphaKey[] alphaKeys = new GradientAlphaKey[0];
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys ?? new GradientColorKey[0];
-            this.alphaKeys = alphaKeys ?? new GradientAlphaKey[0];
-        }
-
-        // Blends between the keys around t; white (opaque) when there are none.
-        public Color Evaluate(float time)
-        {
-            Color c = Color.white;
-            if (colorKeys.Length > 0)
-            {
-                var keys = new List<GradientColorKey>(colorKeys);
-                keys.Sort((p, q) => p.time.CompareTo(q.time));
-                c = keys[keys.Count - 1].color;
-                if (time <= keys[0].time) c = keys[0].color;
-                else for (int i = 1; i < keys.Count; i++)
-                    if (time <= keys[i].time)
-                    {
-                        c = Color.Lerp(keys[i - 1].color, keys[i].color, (time - keys[i - 1].time) / Math.Max(keys[i].time - keys[i - 1].time, 1e-6f));
-                        break;
-                    }
-            }
-            c.a = 1f;
-            if (alphaKeys.Length > 0)
-            {
-                var keys = new List<GradientAlphaKey>(alphaKeys);
-                keys.Sort((p, q) => p.time.CompareTo(q.time));
-                c.a = keys[keys.Count - 1].alpha;
-                if (time <= keys[0].time) c.a = keys[0].alpha;
-                else for (int i = 1; i < keys.Count; i++)
-                    if (time <= keys[i].time)
-                    {
-                        c.a = Mathf.Lerp(keys[i - 1].alpha, keys[i].alpha, (time - keys[i - 1].time) / Math.Max(keys[i].time - keys[i - 1].time, 1e-6f));
-                        break;
-                    }
-            }
-            return c;
-        }
+        public Color Evaluate(float time) => Color.white;
     }
 
     public struct LayerMask
