@@ -342,12 +342,15 @@ public class SingleRuleTests : SingleTest
     [Fact]
     public void BannerListParsedPictureShownAndClickOpensSite()
     {
-        GameTest.served["http://banners.example/baners/Banners.txt"] = Encoding.UTF8.GetBytes(
-            "http://img.example/a.png\nhttp://site.example/a\n---\nhttp://img.example/a.png\nhttp://site.example/b\n---\n");
         var png = new byte[24];
         new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }.CopyTo(png, 0);
         png[19] = 64; png[23] = 32;
-        GameTest.served["http://img.example/a.png"] = png;
+        lock (GameTest.served)
+        {
+            GameTest.served["http://banners.example/baners/Banners.txt"] = Encoding.UTF8.GetBytes(
+                "http://img.example/a.png\nhttp://site.example/a\n---\nhttp://img.example/a.png\nhttp://site.example/b\n---\n");
+            GameTest.served["http://img.example/a.png"] = png;
+        }
         Menu();
         var banner = Named("Banner");
         for (int i = 0; i < 300 && !banner.activeSelf; i++) { Host.Frame(); Thread.Sleep(10); }

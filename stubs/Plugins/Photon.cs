@@ -152,7 +152,6 @@ public class PhotonStream
     }
 
     public bool isWriting { get { return writing; } }
-    public bool isReading { get { return !writing; } }
 
     public void SendNext(object value)
     {

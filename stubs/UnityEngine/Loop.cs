@@ -54,7 +54,6 @@ namespace UnityEngine
         public static float fixedUnscaledDeltaTime => 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float time => (float)Loop.time;
-        public static float realtimeSinceStartup => (float)Loop.realtime;
         public static int frameCount => Loop.frameCount;
     }
 
@@ -158,7 +157,7 @@ namespace UnityEngine
             foreach (var mb in list) if (mb.gameObject.activeInHierarchy) WakeOne(mb);
         }
 
-        // The object became inactive: OnDisable, and its coroutines stop.
+        // The object became inactive: its coroutines stop.
         internal static void Sleep(GameObject go)
         {
             var list = new List<MonoBehaviour>();
@@ -167,10 +166,7 @@ namespace UnityEngine
             Subtree(go, list);
             go.active = was;
             foreach (var mb in list)
-            {
                 foreach (var co in coroutines) if (co.owner == (object)mb) co.done = true;
-                if (mb.awoken && mb.enabled) Call(mb, "OnDisable");
-            }
         }
 
         // After a scene builder: every object built wakes in creation order, Awake for all, then OnEnable for all.
@@ -278,31 +274,15 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 go.transform.parentT?.children.Remove(go.transform);
-                var list = new List<MonoBehaviour>();
-                foreach (var mb in AllBehaviours(go, list))
-                    if (mb.awoken && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "OnDisable");
-                foreach (var mb in list) if (mb.awoken) Call(mb, "OnDestroy");
                 MarkDestroyed(go);
             }
             else if (obj is Transform t) Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead: " + t.name);
             else if (obj is Component c)
             {
-                if (c is MonoBehaviour mb && mb.awoken)
-                {
-                    if (mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "OnDisable");
-                    Call(mb, "OnDestroy");
-                }
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
             }
             else obj.destroyed = true;
-        }
-
-        static List<MonoBehaviour> AllBehaviours(GameObject go, List<MonoBehaviour> list)
-        {
-            foreach (var c in go.components) if (c is MonoBehaviour mb && !mb.destroyed) list.Add(mb);
-            foreach (var child in go.transform.children) AllBehaviours(child.gameObject, list);
-            return list;
         }
 
         static void MarkDestroyed(GameObject go)

@@ -67,8 +67,6 @@ namespace UnityEngine
             if (was != now) { if (now) Loop.Wake(this); else Loop.Sleep(this); }
         }
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
         public T GetComponent<T>()
         {
             foreach (var c in components) if (!c.destroyed && c is T t) return t;
@@ -114,7 +112,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public bool CompareTag(string tag) => gameObject.tag == tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
     }
@@ -130,12 +127,10 @@ namespace UnityEngine
             {
                 if (isEnabled == value) return;
                 isEnabled = value;
-                if (this is MonoBehaviour mb && mb.awoken && gameObject.activeInHierarchy)
-                    Loop.Call(mb, value ? "OnEnable" : "OnDisable");
+                if (value && this is MonoBehaviour mb && mb.awoken && gameObject.activeInHierarchy)
+                    Loop.Call(mb, "OnEnable");
             }
         }
-
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -155,8 +150,6 @@ namespace UnityEngine
             Loop.Step(co);
             return co;
         }
-
-        public void StopCoroutine(Coroutine routine) { if (!(routine is null)) routine.done = true; }
 
         public void StopAllCoroutines()
         {

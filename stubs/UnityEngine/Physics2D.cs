@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
-
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
@@ -42,9 +40,9 @@ namespace UnityEngine
         // No shapes are weighed: the inertia is that of the mass one unit from the centre.
         float inertia { get { return mass; } }
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        public void AddForce(Vector2 force)
         {
-            velocity += force / mass * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f);
+            velocity += force / mass * Time.fixedDeltaTime;
         }
 
         public void AddForceAtPosition(Vector2 force, Vector2 position)
@@ -133,7 +131,6 @@ namespace UnityEngine
         public float distance;
 
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
@@ -141,7 +138,6 @@ namespace UnityEngine
     // Shapes stand where their transforms are: world position plus offset, scaled by the lossy scale; rotation is ignored (boxes stay axis-aligned).
     public abstract class Collider2D : Behaviour
     {
-        public bool isTrigger;
         public Vector2 offset;
 
         internal static readonly List<Collider2D> all = new List<Collider2D>();
@@ -347,11 +343,6 @@ namespace UnityEngine
         {
             if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); }
             else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
-        }
-
-        public static bool GetIgnoreCollision(Collider2D a, Collider2D b)
-        {
-            return ignored.Contains((a, b));
         }
     }
 }

@@ -19,7 +19,6 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
 
         public Vector3 localPosition { get => localPos; set => localPos = value; }
-        public Quaternion localRotation { get => localRot; set => localRot = value; }
         public Vector3 localScale { get => localScl; set => localScl = value; }
         public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
 

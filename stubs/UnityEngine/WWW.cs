@@ -37,7 +37,6 @@ namespace UnityEngine
             });
         }
 
-        public bool isDone { get { return done; } }
 
         public override bool keepWaiting { get { return !done; } }
 
