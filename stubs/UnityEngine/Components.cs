@@ -35,13 +35,11 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying;
-        public int playCount;
         [SerializeField] private MinMaxGradient startColor = Color.white;
 
         public void Play()
         {
             isPlaying = true;
-            playCount++;
         }
 
         public MainModule main { get { return new MainModule(this); } }

@@ -147,19 +147,6 @@ namespace UnityEngine
             all.Add(this);
         }
 
-        public Rigidbody2D attachedRigidbody
-        {
-            get
-            {
-                for (Transform t = transform; t != null; t = t.parent)
-                {
-                    var body = t.GetComponent<Rigidbody2D>();
-                    if (body != null) return body;
-                }
-                return null;
-            }
-        }
-
         internal Vector2 scale
         {
             get

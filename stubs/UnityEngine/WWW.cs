@@ -9,43 +9,33 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-        public readonly string url;
         private volatile bool done;
         private byte[] data = new byte[0];
-        private string failure;
         private Texture2D image;
 
         public WWW(string url)
         {
-            this.url = url;
             Task.Run(async () =>
             {
                 try
                 {
                     using (var response = await client.GetAsync(url))
                     {
-                        byte[] body = await response.Content.ReadAsByteArrayAsync();
-                        if (response.IsSuccessStatusCode) data = body;
-                        else failure = (int)response.StatusCode + " " + response.ReasonPhrase;
+                        if (response.IsSuccessStatusCode) data = await response.Content.ReadAsByteArrayAsync();
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    failure = e.Message;
+                    // A failed request leaves bytes empty.
                 }
                 done = true;
             });
         }
 
-
         public override bool keepWaiting { get { return !done; } }
 
         // Empty until done, and on failure.
         public byte[] bytes { get { return done ? data : new byte[0]; } }
-
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-
-        public string error { get { return done ? failure : null; } }
 
         // Sized from the PNG header (width at bytes 16..19, height at 20..23, big-endian); null when not a PNG.
         public Texture2D texture
