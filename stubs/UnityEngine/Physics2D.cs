@@ -326,10 +326,10 @@ namespace UnityEngine
         }
 
         // Remembered only: there are no contacts to suppress.
-        public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true)
+        public static void IgnoreCollision(Collider2D a, Collider2D b)
         {
-            if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); }
-            else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
+            ignored.Add((a, b));
+            ignored.Add((b, a));
         }
     }
 }

@@ -42,7 +42,6 @@ namespace UnityEngine
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
         // No renderer: draws nothing.
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
     }
 
