@@ -176,6 +176,7 @@ public static class Scenes
     {
         if (multiplayer) root.AddComponent<PhotonView>();
         var level = root.AddComponent<LevelInfo>();
+        level.backgroundSprite = new Sprite { name = root.name };
         level.anim = root.AddComponent<Animator>();
         level.spawnPoints = new Transform[5];
         for (int i = 0; i < 5; i++)
@@ -228,6 +229,12 @@ public static class Scenes
         }
 
         var crate = Box<BoxCollider2D>("Crate", root, 0f, -2f, groundLayer).gameObject;
+        if (multiplayer)
+        {
+            crate.AddComponent<PhotonView>();
+            crate.AddComponent<Rigidbody2D>();
+            crate.AddComponent<MPSyncObject>();
+        }
         crate.AddComponent<Explodable>();
         for (int i = 0; i < 4; i++)
         {
@@ -297,7 +304,7 @@ public static class Scenes
         var roundsText = Label("RoundsText", menuUI.gameObject);
         Label("MoneyTitle", menuUI.gameObject, "COINS");
         var moneyText = Label("MoneyText", menuUI.gameObject);
-        Obj("MoneyLabel", menuUI.gameObject).AddComponent<Text>().gameObject.AddComponent<MoneyLabelUpdater>();
+        Obj("MoneyLabel", canvas).AddComponent<Text>().gameObject.AddComponent<MoneyLabelUpdater>();
 
         var nicknameEditor = Fader("NicknameEditor", canvas, false);
         Label("NicknameTitle", nicknameEditor.gameObject, "ENTER NICKNAME");
@@ -306,7 +313,7 @@ public static class Scenes
 
         var settings = Fader("SettingsEditor", canvas, false);
         var effects = Label("EffectsToggle", settings.gameObject, "EFFECTS").gameObject.AddComponent<Toggle>();
-        Wire(settings.gameObject.AddComponent<SettingsEditor>(), "effectToogle", effects);
+        effects.onValueChanged += Wire(settings.gameObject.AddComponent<SettingsEditor>(), "effectToogle", effects).ChangeEffects;
         var tabs = new List<object>();
         foreach (var tab in new[] { "game", "controll", "graphics", "sound" })
         {
@@ -451,9 +458,11 @@ public static class Scenes
             return o;
         }
         var inputField = Obj("NicknameField", canvas).AddComponent<InputField>();
+        var garderobe = Panel("GarderobePanel", false);
+        garderobe.GetComponent<CanvasGroup>().alpha = 0f;
         Wire(Obj("MainMenu").AddComponent<MainMenu>(), "mainPanel", Panel("MainPanel", true),
             "exitPanel", Panel("ExitPanel", false), "levelsPanel", Panel("LevelsPanel", false),
-            "garderobePanel", Panel("GarderobePanel", false), "inputField", inputField,
+            "garderobePanel", garderobe, "inputField", inputField,
             "coins", Label("Coins", canvas), "rounds", Label("Rounds", canvas));
         LoadingOverlay(canvas);
     }

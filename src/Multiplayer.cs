@@ -459,6 +459,10 @@ public class MPMainMenu : MonoBehaviour, IPunCallbacks
 		roomOptions.IsVisible = true;
 		roomOptions.MaxPlayers = 4;
 		roomOptions.PublishUserId = true;
+		roomOptions.CustomRoomProperties = new Hashtable
+		{
+			{ "game", "stickman3" }
+		};
 		TypedLobby typedLobby = new TypedLobby();
 		// The random room name can collide with an existing room, and creation then fails.
 		PhotonNetwork.CreateRoom("Room" + UnityEngine.Random.Range(0, 100000), roomOptions, typedLobby);

@@ -165,10 +165,8 @@ public class MultiplayerTests : GameTest
     {
         Joined("MPLevel_1");
         var gun = Find<MPAutomatic>();
-        var crate = new GameObject("Synced");
-        crate.AddComponent<PhotonView>();
-        crate.AddComponent<Rigidbody2D>();
-        var sync = crate.AddComponent<MPSyncObject>();
+        var sync = Find<MPSyncObject>();
+        var crate = sync.gameObject;
         Assert.True(gun.rb.isKinematic && crate.GetComponent<Rigidbody2D>().isKinematic);
         PhotonHost.Receive(gun.photonView, new object[] { new Vector2(5f, 5f), 0f });
         PhotonHost.Receive(sync.photonView, new object[] { new Vector2(-3f, 2f), 45f });
@@ -285,6 +283,7 @@ public class MultiplayerTests : GameTest
         Host.RunFrames(2);
         Assert.Equal("MPLobby", Scene);
         Assert.DoesNotContain(PhotonNetwork.room.Name, new[] { "Other", "Full" });
+        Assert.Equal("stickman3", PhotonNetwork.room.CustomProperties["game"]);
     }
 
     [Fact]

@@ -137,6 +137,9 @@ public class SingleJobTests : SingleTest
         Host.RunSeconds(2.5f);
         Assert.Equal("1", TextOf("RoundsPlayed"));
         Assert.True(reports.progress.ContainsKey("ACHIEVEMENT_FIRST_ROUND_ID"));
+        Find<NewMainMenu>().StartGame();
+        Host.RunSeconds(1f);
+        Assert.False(Named("GameEndPanel").activeSelf);
     }
 
     [Fact] // 5
@@ -368,7 +371,6 @@ public class SingleRuleTests : SingleTest
         Host.Frame();
         Assert.True(Named("EffectsToggle").GetComponent<Toggle>().isOn);
         Named("EffectsToggle").GetComponent<Toggle>().isOn = false;
-        Find<SettingsEditor>().ChangeEffects();
         Load("MainMenu_2");
         Assert.False(Named("EffectsToggle").GetComponent<Toggle>().isOn);
     }

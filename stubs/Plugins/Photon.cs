@@ -324,7 +324,8 @@ public static class PhotonNetwork
     public static bool inRoom { get { return room != null; } }
     public static PhotonPlayer player { get; private set; }
     public static bool isMasterClient { get { return room != null && room.master == player; } }
-    public static int countOfPlayers { get { return rooms.Sum(r => r.PlayerCount); } }
+    // Every connected player: those in rooms, and the local client outside one.
+    public static int countOfPlayers { get { return rooms.Sum(r => r.PlayerCount) + (connected && room == null ? 1 : 0); } }
 
     // The room's players by ID; outside a room, only the local one.
     public static PhotonPlayer[] playerList

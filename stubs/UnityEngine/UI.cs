@@ -28,7 +28,16 @@ namespace UnityEngine.UI
 
     public class Toggle : MonoBehaviour
     {
-        public bool isOn;
+        private bool on;
+
+        // Raised by isOn when it changes; the scene wires it, as the inspector does.
+        public event UnityAction onValueChanged;
+
+        public bool isOn
+        {
+            get { return on; }
+            set { if (on == value) return; on = value; onValueChanged?.Invoke(); }
+        }
     }
 
     public struct ColorBlock
