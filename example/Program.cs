@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -13,7 +14,7 @@ public static class Program
     // First start with a nickname, one round to its end, then multiplayer alone falling back to single play.
     static readonly string[] session =
     {
-        "wait:1", "type:NicknameField=Stickman", "click:NicknameEditor.NicknameConfirmed", "wait:2",
+        "wait:1", "type:NicknameField=Fighter", "click:NicknameEditor.NicknameConfirmed", "wait:2",
         "click:NewMainMenu.StartGame", "wait:1.1", "wait:2", "wait:10", "wait:22",
         "click:NewMainMenu.StartMultiplayer", "wait:3", "wait:10", "wait:12",
     };
@@ -21,6 +22,9 @@ public static class Program
     public static int Main(string[] args)
     {
         Scenes.Register();
+        // Kept per user between starts, as Unity's player keeps PlayerPrefs; the default session starts fresh and keeps nothing.
+        var prefs = args.Length > 0 ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Fighter", "prefs.txt") : null;
+        if (prefs != null) Host.LoadPrefs(prefs);
         var actions = args.ToList();
         var scene = "MainMenu_2";
         if (actions.Count > 0 && !actions[0].Contains(':'))
@@ -46,6 +50,11 @@ public static class Program
             try { Play(action); }
             catch (Exception e) { Console.WriteLine("! " + action + ": " + (e.InnerException ?? e).Message); }
             Show(action);
+        }
+        if (prefs != null)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(prefs));
+            Host.SavePrefs(prefs);
         }
         return 0;
     }
@@ -79,6 +88,32 @@ public static class Program
                 PhotonHost.AddRemotePlayer(arg);
                 Host.Frame();
                 break;
+            case "ready":
+            {
+                // Name's client has loaded the match level and done what MPGame.Start does: its fighter appears and sends its name, its team is blue.
+                var player = PhotonNetwork.playerList.FirstOrDefault(p => p.NickName == arg && !p.IsLocal)
+                    ?? throw new ArgumentException("no remote player " + arg + " in the room");
+                var fighter = PhotonHost.Instantiate(player, Scenes.mpSkin.name, new Vector3(0f, 10 + PhotonNetwork.countOfPlayers * 5, 0f));
+                fighter.GetComponent<PhotonView>().RPC("RPCSetNickname", PhotonTargets.AllBuffered, player.NickName, player.ID);
+                player.SetTeam(PunTeams.Team.blue);
+                Host.Frame();
+                break;
+            }
+            case "room":
+                PhotonHost.AddRemoteRoom(arg, new ExitGames.Client.Photon.Hashtable { { "game", "stickman3" } }, true, true, 4);
+                Host.Frame();
+                break;
+            case "touch":
+            {
+                // The physics reports that B touched A.
+                var (a, b) = Split(arg);
+                var touched = Named(a);
+                var collider = Named(b).GetComponent<Collider2D>() ?? throw new ArgumentException(b + " has no collider");
+                Host.Send(touched, "OnTriggerEnter2D", collider);
+                Host.Send(touched, "OnCollisionEnter2D", new Collision2D(collider, new ContactPoint2D(collider.transform.position, Vector2.up)));
+                Host.Frame();
+                break;
+            }
             case "toggle":
             {
                 var toggle = Find<Toggle>(arg);
@@ -87,23 +122,25 @@ public static class Program
                 break;
             }
             default:
-                throw new ArgumentException("unknown action; use key:, click:, type:, toggle:, player: or wait:");
+                throw new ArgumentException("unknown action; use key:, click:, type:, toggle:, player:, ready:, room:, touch: or wait:");
         }
     }
 
-    // click:Type.Method[=argument] calls a public method of an active component, as a UI button's OnClick does.
+    // click:Type.Method[=a,b] calls a public method of an active component, as a UI button's OnClick does; of its overloads, the one taking that many values.
     static void Click(string arg)
     {
         var (call, value) = Split(arg);
+        var values = value == null ? new string[0] : value.Split(',');
         var dot = call.LastIndexOf('.');
         var type = call.Substring(0, dot);
         var method = call.Substring(dot + 1);
         var target = Host.Behaviours().FirstOrDefault(b => b.GetType().Name == type)
             ?? throw new ArgumentException("no active " + type + " in the scene");
-        var info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public)
-            ?? throw new ArgumentException(type + " has no public " + method);
-        var args = info.GetParameters().Select(p => value != null
-            ? (p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, value) : Convert.ChangeType(value, p.ParameterType, CultureInfo.InvariantCulture))
+        var info = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == method)
+            .OrderBy(m => m.GetParameters().Length != values.Length || !m.GetParameters().All(p => p.ParameterType.IsAssignableTo(typeof(IConvertible))))
+            .FirstOrDefault() ?? throw new ArgumentException(type + " has no public " + method);
+        var args = info.GetParameters().Select((p, i) => i < values.Length
+            ? (p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, values[i]) : Convert.ChangeType(values[i], p.ParameterType, CultureInfo.InvariantCulture))
             : (p.HasDefaultValue ? p.DefaultValue : null)).ToArray();
         info.Invoke(target, args);
     }
@@ -118,6 +155,19 @@ public static class Program
     {
         return Visible().Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null && c.name == name)
             ?? throw new ArgumentException("no active " + typeof(T).Name + " named " + name);
+    }
+
+    // An active object of the scene by name; a Parent/Child path picks one of several with the same name.
+    static GameObject Named(string path)
+    {
+        var names = path.Split('/');
+        return Visible().FirstOrDefault(o =>
+        {
+            var t = o.transform;
+            for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.name != names[i]) return false;
+            return true;
+        }) ?? throw new ArgumentException("no active object " + path + " in the scene");
     }
 
     // Every active object of the scene's hierarchies that hold an active behaviour.

@@ -23,8 +23,8 @@ public static class Scenes
         Host.NameLayer(weaponLayer, "Weapon");
         Host.NameLayer(groundLayer, "Ground");
 
-        skin = Fighter(Host.NewPrefab("Stickman"), false, false);
-        mpSkin = Fighter(Host.NewPrefab("MPStickman"), true, false);
+        skin = Fighter(Host.NewPrefab("Fighter"), false, false);
+        mpSkin = Fighter(Host.NewPrefab("MPFighter"), true, false);
         mpBot = Fighter(Host.NewPrefab("MPBot"), true, true);
         Host.AddResource(mpSkin.name, mpSkin);
         Host.AddResource(mpBot.name, mpBot);

@@ -453,6 +453,12 @@ public static class PhotonNetwork
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data = null)
     {
+        return InstantiateFor(player, prefabName, position, rotation, data);
+    }
+
+    // Also makes a remote player's copy here (PhotonHost): its view is that player's.
+    internal static GameObject InstantiateFor(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, object[] data)
+    {
         if (room == null)
         {
             Debug.Log("PhotonNetwork.Instantiate " + prefabName + ": not in a room");
@@ -468,7 +474,7 @@ public static class PhotonNetwork
         {
             PhotonView view = copy.GetComponent<PhotonView>();
             view.viewID = NextViewId();
-            view.ownerId = player.ID;
+            view.ownerId = owner.ID;
             view.instantiationData = data;
         });
     }

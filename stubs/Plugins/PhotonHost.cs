@@ -1,6 +1,7 @@
 // Stand-in for Photon PUN, the host's part: the game never calls this class; the start (example/) and the tests do, to play the server and the other players.
 using System;
 using System.Linq;
+using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public static class PhotonHost
@@ -50,6 +51,12 @@ public static class PhotonHost
         room.Add(new PhotonPlayer(false, "Master"));
         PhotonNetwork.rooms.Add(room);
         return room;
+    }
+
+    // What a remote player's PhotonNetwork.Instantiate makes on this client: a copy owned by that player.
+    public static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position)
+    {
+        return PhotonNetwork.InstantiateFor(owner, prefabName, position, Quaternion.identity, null);
     }
 
     // Hands what another copy's view sent (PhotonView.lastSent) to this view's components, reading.

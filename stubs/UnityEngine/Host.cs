@@ -2,6 +2,7 @@
 // and the tests do, to build scenes and prefabs, run the frame loop and pass on the player's actions.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -28,6 +29,25 @@ namespace UnityEngine
             Input.Clear();
             Random.rng = new System.Random(0);
             reset?.Invoke();
+        }
+
+        /// <summary>Writes PlayerPrefs to the file, a line each (key, i or s, value), as Unity's player keeps them between launches.</summary>
+        public static void SavePrefs(string path)
+        {
+            var lines = new List<string>();
+            foreach (var p in PlayerPrefs.values) lines.Add(p.Key + (p.Value is int ? "\ti\t" : "\ts\t") + p.Value);
+            File.WriteAllLines(path, lines);
+        }
+
+        /// <summary>Reads back what SavePrefs wrote; with no file there is nothing to read.</summary>
+        public static void LoadPrefs(string path)
+        {
+            if (!File.Exists(path)) return;
+            foreach (var line in File.ReadAllLines(path))
+            {
+                var f = line.Split('\t', 3);
+                PlayerPrefs.values[f[0]] = f[1] == "i" ? int.Parse(f[2]) : f[2];
+            }
         }
 
         /// <summary>Gives the builder SceneManager.LoadScene(name) runs; Awake and OnEnable run once it has built everything.</summary>
