@@ -23,7 +23,7 @@ public static class Program
     {
         Scenes.Register();
         // Kept per user between starts, as Unity's player keeps PlayerPrefs; the default session starts fresh and keeps nothing.
-        var prefs = args.Length > 0 ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Fighter", "prefs.txt") : null;
+        var prefs = args.Length > 0 ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "Fighter", "prefs.txt") : null;
         if (prefs != null) Host.LoadPrefs(prefs);
         var actions = args.ToList();
         var scene = "MainMenu_2";
