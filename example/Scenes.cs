@@ -461,7 +461,7 @@ public static class Scenes
         var garderobe = Panel("GarderobePanel", false);
         garderobe.GetComponent<CanvasGroup>().alpha = 0f;
         Wire(Obj("MainMenu").AddComponent<MainMenu>(), "mainPanel", Panel("MainPanel", true),
-            "exitPanel", Panel("ExitPanel", false), "levelsPanel", Panel("LevelsPanel", false),
+            "exitPanel", Panel("ExitPanel", false), "levelsPanel", Panel("LevelsPanel", false), "settingsPanel", Panel("SettingsPanel", false),
             "garderobePanel", garderobe, "inputField", inputField,
             "coins", Label("Coins", canvas), "rounds", Label("Rounds", canvas));
         LoadingOverlay(canvas);

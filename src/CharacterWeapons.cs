@@ -145,12 +145,11 @@ public class CharacterWeapons : MonoBehaviour
 			return x.GetComponent<CharacterParams>().isDeath == b;
 		});
 
+		if(players.Count == 0) return;
 		if(charControll.isAI)
 		{
 			if(usedWeapon)
 			{
-                // FindClosest returns null when no living opponent remains, so this line throws;
-                // only the human branch below catches it.
                 target = FindClosest(players).transform;
                 targetParams = target.GetComponent<CharacterParams>();
                 // Aim goes to the head, while targetParams keeps the body root for the death
@@ -160,8 +159,8 @@ public class CharacterWeapons : MonoBehaviour
 			else
 			{
                 // Range(0, 10) yields 0 to 9, so an unarmed computer player goes for a weapon half
-                // the time.
-                if(Random.Range(0, 10) >= 5)
+                // the time, while one is unused.
+                if(Random.Range(0, 10) >= 5 && unusedWeapons.Count > 0)
                 {
                     // While findWeapon is set, target is a weapon, not a fighter, and targetParams
                     // stays unset.

@@ -134,7 +134,7 @@ public class MPGame : Photon.MonoBehaviour
         {
             // After 30 accumulated seconds in waiting or starting, the client leaves to the main
             // menu.
-            disconectTimer += Time.fixedDeltaTime;
+            disconectTimer += Time.deltaTime;
             if(disconectTimer >= 30)
             {
                 StartCoroutine(IDisconect());

@@ -101,7 +101,7 @@ public class MPPhysicsController : Photon.MonoBehaviour
             MPPhysController.DisablePhysics();
 
             Debug.Log("Player ID " + playerID);
-            Vector3 startPos = MPGame.instance.currentLevel.spawnPoints[playerID-1].position;
+            Vector3 startPos = MPGame.instance.currentLevel.spawnPoints[(playerID-1) % MPGame.instance.currentLevel.spawnPoints.Length].position;
             MPPhysController.Move(startPos);
             gameObject.GetComponent<CharacterParts>().Reset();
         }

@@ -18,6 +18,8 @@ public class MainMenu : MonoBehaviour {
     [SerializeField]
     private GameObject levelsPanel;
     [SerializeField]
+    private GameObject settingsPanel;
+    [SerializeField]
     private GameObject garderobePanel;
 
     [SerializeField]
@@ -72,6 +74,8 @@ public class MainMenu : MonoBehaviour {
                 return mainPanel;
             case MainMenuPanels.Exit:
                 return exitPanel;
+            case MainMenuPanels.Settings:
+                return settingsPanel;
             case MainMenuPanels.Levels:
                 return levelsPanel;
             default:

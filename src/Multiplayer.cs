@@ -332,8 +332,8 @@ public class MPMainMenu : MonoBehaviour, IPunCallbacks
 	public void CreateGame()
 	{
 		RoomOptions roomOptions = new RoomOptions();
-		// A closed room is also hidden, so it can only be joined by its name.
-		roomOptions.IsOpen = isOpen.isOn;
+		// Unticked, the room is hidden but open, so it can only be joined by its name.
+		roomOptions.IsOpen = true;
 		roomOptions.IsVisible = isOpen.isOn;
 		roomOptions.MaxPlayers = (byte)maxPlayers;
 		roomOptions.CustomRoomProperties = new Hashtable
@@ -637,6 +637,7 @@ public class MPAutomatic : MPWeapon
 			transform.SetParent(w.rightHandUpper.transform, true);
 			transform.localPosition = offset;
 			GetComponent<Rigidbody2D>().isKinematic = true;
+			parentRb = w.rightHandUpper;
 			isUsed = true;
 			allowShoot = true;
 			pickUpTrigger.SetActive(false);
@@ -708,8 +709,9 @@ public class MPBullet : Photon.MonoBehaviour
 	/// </summary>
 	private void OnCollisionEnter2D(Collision2D collision)
 	{
-		if (PhotonNetwork.isMasterClient)
+		if (PhotonNetwork.isMasterClient && !isUsed)
 		{
+			isUsed = true;
 			// Converts the layer index into a single-bit mask, e.g. layer 9 becomes 512, so it can
 			// be tested against damagedLayers.
 			int layer = 1 << collision.gameObject.layer;
@@ -759,12 +761,12 @@ public class MPBullet : Photon.MonoBehaviour
 	{
 		GameObject o = PoolManager.SpawnObject((GameObject)Resources.Load("Effects/Sparks"));
 		o.transform.position = pos;
-		o.transform.rotation = Quaternion.LookRotation(pos, norm);
+		o.transform.rotation = Quaternion.LookRotation(norm);
 		o.transform.rotation *= Quaternion.Euler(180f, 0f, 0f);
 
 		// A zero-radius-free cast with radius 1 finds everything within one unit of the impact
 		// point; the direction barely matters at that size.
-		RaycastHit2D[] hit = Physics2D.CircleCastAll(pos, 1, Vector2.up);
+		RaycastHit2D[] hit = Physics2D.CircleCastAll(pos, 1, Vector2.up, 0);
 		foreach (RaycastHit2D h in hit)
 		{
 			Explodable exp = h.transform.gameObject.GetComponent<Explodable>();
@@ -963,7 +965,8 @@ public class MPRocketLauncher : Weapon
 		CharacterWeapons wrs = owner.transform.root.GetComponent<CharacterWeapons>();
 		wrs.weapon = null;
 		wrs.usedWeapon = false;
-		allowPickUp = true;
+		allowPickUp = false;
+		timerToPickUp = 0f;
 		used = false;
 		allowShoot = false;
 		pickUpTrigger.SetActive(true);

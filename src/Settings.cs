@@ -33,6 +33,7 @@ public class Settings : MonoBehaviour {
 	private GameObject activedPanel;
 	private Button activedButton;
 	private Color normalColor;
+	private Color highlightedColor;
 
 	void Awake () {
 		ChangePanel (SettingsPanel.Game);
@@ -53,6 +54,7 @@ public class Settings : MonoBehaviour {
 		if (activedButton != null) {
 			ColorBlock col = activedButton.colors;
 			col.normalColor = normalColor;
+			col.highlightedColor = highlightedColor;
 			activedButton.colors = col;
 		}
 
@@ -85,6 +87,8 @@ public class Settings : MonoBehaviour {
 		}
 
         ColorBlock c = activedButton.colors;
+        normalColor = c.normalColor;
+        highlightedColor = c.highlightedColor;
         c.normalColor = Color.gray;
         c.highlightedColor = Color.gray;
 

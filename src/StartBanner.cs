@@ -21,10 +21,9 @@ public class StartBanner : MonoBehaviour {
 	}
 
 	IEnumerator ILoadBanner() {
-		PlayerPrefs.SetInt("Banner", 1);
-
 		WWW w = new WWW(bannersURL);
 		yield return w;
+		if (w.bytes.Length < 3) yield break;
 		string t = System.Text.Encoding.UTF8.GetString(w.bytes, 0, w.bytes.Length - 3);
 
 		string[] banners = t.Split(new string[] {"---"}, System.StringSplitOptions.RemoveEmptyEntries);
@@ -42,6 +41,7 @@ public class StartBanner : MonoBehaviour {
 		if (loadImage.texture != null && loadImage.texture.width > 10) {
 			bannerImage.texture = loadImage.texture;
 			banner.SetActive(true);
+			PlayerPrefs.SetInt("Banner", 1);
 		}
 	}
 

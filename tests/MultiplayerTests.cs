@@ -78,7 +78,7 @@ public class MultiplayerTests : GameTest
         Host.Frame();
         Assert.Equal("MPLobby", Scene);
         Assert.Equal("Arena", PhotonNetwork.room.Name);
-        Assert.False(PhotonNetwork.room.IsOpen || PhotonNetwork.room.IsVisible);
+        Assert.True(PhotonNetwork.room.IsOpen && !PhotonNetwork.room.IsVisible);
     }
 
     [Fact]
@@ -123,10 +123,16 @@ public class MultiplayerTests : GameTest
         var bot = Bots[0];
         Host.Send(bullet.gameObject, "OnCollisionEnter2D", new Collision2D(Head(bot), new ContactPoint2D(Vector2.zero, Vector2.up)));
         Assert.Equal(75, bot.health);
-        Host.RunSeconds(0.3f);
         var crate = Named("Crate");
-        Host.Send(Find<MPBullet>().gameObject, "OnCollisionEnter2D", new Collision2D(crate.GetComponent<Collider2D>(), new ContactPoint2D(crate.transform.position, Vector2.up)));
-        Host.Frame();
+        void Miss(Vector2 at)
+        {
+            Host.RunSeconds(0.3f);
+            Host.Send(Find<MPBullet>().gameObject, "OnCollisionEnter2D", new Collision2D(crate.GetComponent<Collider2D>(), new ContactPoint2D(at, Vector2.up)));
+            Host.Frame();
+        }
+        Miss(crate.transform.position + Vector3.down * 3f);
+        Assert.True(crate);
+        Miss(crate.transform.position);
         Assert.False(crate);
     }
 
@@ -158,6 +164,16 @@ public class MultiplayerTests : GameTest
         float near = Push(-1.5f), far = Push(0.5f);
         Assert.True(near > far && far > 0f);
         Assert.Equal(0f, Push(5f));
+    }
+
+    [Fact]
+    public void PlayerIdPastTheSpawnPointsWrapsToTheFirst()
+    {
+        InRoom("MPLevel_1");
+        for (int i = 0; i < 4; i++) PhotonHost.RemoveRemotePlayer(PhotonHost.AddRemotePlayer("P" + i));
+        var late = PhotonHost.Instantiate(PhotonHost.AddRemotePlayer("Late"), "MPFighter", Vector3.zero);
+        Host.RunSeconds(2f);
+        Assert.True(Vector3.Distance(late.transform.position, MPGame.instance.currentLevel.spawnPoints[0].position) < 0.1f);
     }
 
     [Fact]

@@ -114,6 +114,8 @@ public class SingleJobTests : SingleTest
         Assert.Null(Find<SettingsEditor>());
         Find<NewMainMenu>().OpenSettings();
         Host.Frame();
+        Named("soundButton").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(Named("graphicsButton").GetComponent<Button>().colors, Named("gameButton").GetComponent<Button>().colors);
         Find<SettingsEditor>().EditNickname();
         Host.Frame();
         Named("NicknameField").GetComponent<InputField>().text = "Zed";
@@ -175,6 +177,9 @@ public class SingleJobTests : SingleTest
         Host.RunFrames(2);
         Assert.True(cw.usedWeapon);
         Assert.Same(closest.GetComponent<CharacterParts>().head.transform, cw.target);
+        foreach (var c in GC.characters) if (c != Bot(0)) Kill(c);
+        cw.FixedUpdate();
+        Assert.Null(cw.target);
     }
 
     [Fact] // 7
@@ -345,6 +350,9 @@ public class SingleRuleTests : SingleTest
     [Fact]
     public void BannerListParsedPictureShownAndClickOpensSite()
     {
+        Menu();
+        for (int i = 0; i < 50; i++) { Host.Frame(); Thread.Sleep(10); }
+        Assert.Equal(0, PlayerPrefs.GetInt("Banner"));
         var png = new byte[24];
         new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }.CopyTo(png, 0);
         png[19] = 64; png[23] = 32;
@@ -376,7 +384,7 @@ public class SingleRuleTests : SingleTest
     }
 
     [Fact]
-    public void ClassicMenuExitPanelIgnoresClicksMidChangeThenQuits()
+    public void ClassicMenuExitAndSettingsPanelsIgnoreClicksMidChangeThenQuit()
     {
         Load(Scenes.classicMenuScene);
         var menu = Find<MainMenu>();
@@ -386,6 +394,9 @@ public class SingleRuleTests : SingleTest
         Host.RunSeconds(1.2f);
         Assert.False(Named("MainPanel").activeSelf);
         Assert.True(Named("ExitPanel").activeSelf);
+        menu.OpenSettings();
+        Host.RunSeconds(1.2f);
+        Assert.True(Named("SettingsPanel").activeSelf);
         Assert.Contains("Application.Quit", Console(menu.ConfirmExit));
     }
 }
