@@ -13,7 +13,7 @@ public class MPCharacterParams : Photon.MonoBehaviour
 	public LayerMask worldLayers;
 
 	// Owner id the kill zones pass: no player gets the kill.
-	private const int noPlayer = 228;
+	public const int noPlayer = 228;
 
 	public void Reset()
 	{

@@ -15,10 +15,10 @@ public class MPKillerTrigger : MonoBehaviour
         if (PhotonNetwork.isMasterClient && (1 << collision.gameObject.layer & triggerMask) != 0)
         {
             if (killer)
-                collision.transform.root.gameObject.GetComponent<MPCharacterParams>().Damage(9999, 228);
+                collision.transform.root.gameObject.GetComponent<MPCharacterParams>().Damage(9999, MPCharacterParams.noPlayer);
             else
             {
-                collision.transform.root.gameObject.GetComponent<MPCharacterParams>().Damage(40, 228);
+                collision.transform.root.gameObject.GetComponent<MPCharacterParams>().Damage(40, MPCharacterParams.noPlayer);
                 var rb = collision.gameObject.GetComponent<Rigidbody2D>();
                 if (rb != null)
                 {
