@@ -139,11 +139,7 @@ public class CharacterWeapons : MonoBehaviour
 			players.Remove(plr);
 		}
 
-		players.RemoveAll(x =>
-		{
-			var b = true;
-			return x.GetComponent<CharacterParams>().isDeath == b;
-		});
+		players.RemoveAll(x => x.GetComponent<CharacterParams>().isDeath);
 
 		if(players.Count == 0) return;
 		if(charControll.isAI)

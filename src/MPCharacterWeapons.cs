@@ -49,10 +49,10 @@ public class MPCharacterWeapons : MonoBehaviour
 		{
             // Unit vector from the upper right arm toward the target's head; the spine gets the
             // opposite push so the arm reaches without dragging the body along.
-            Vector3 rightaHand = -(charParts.rightHandUpper.transform.position - target.transform.position).normalized;
-            charParts.rightHandUpper.AddForceAtPosition(rightaHand * 250, charParts.rightHandUpper.transform.position - charParts.rightHandUpper.transform.up);
+            Vector3 dir = -(charParts.rightHandUpper.transform.position - target.transform.position).normalized;
+            charParts.rightHandUpper.AddForceAtPosition(dir * 250, charParts.rightHandUpper.transform.position - charParts.rightHandUpper.transform.up);
 
-            charParts.spineUpper.AddForce(-rightaHand * 255);
+            charParts.spineUpper.AddForce(-dir * 255);
         }
 
         // Drops a dead target so the next check below picks a new one in the same step.
@@ -76,7 +76,7 @@ public class MPCharacterWeapons : MonoBehaviour
         var selfObj = players.Find(x => x == gameObject);
         if(selfObj != null) { players.Remove(selfObj); }
 
-        players.RemoveAll(x => { bool val = true; return x.GetComponent<MPCharacterParams>().isDeath == val; });
+        players.RemoveAll(x => x.GetComponent<MPCharacterParams>().isDeath);
 
         // FindClosest returns null when no living opponent remains; the resulting exception is
         // swallowed and target stays null, so the search repeats next physics step.
