@@ -39,14 +39,13 @@ public class MPLevelChanger : MonoBehaviour
 
 	public int GetNextLevel()
 	{
-		int num = idLevel;
-		num++;
+		int next = idLevel + 1;
 		// Wraps around: with 3 levels, the level after index 2 is 0.
-		if (num >= levels.Count)
+		if (next >= levels.Count)
 		{
-			num = 0;
+			next = 0;
 		}
-		return num;
+		return next;
 	}
 
 	public void MainMenu()
@@ -55,19 +54,17 @@ public class MPLevelChanger : MonoBehaviour
 
 	public void ChangeLevel(LevelInfo level, int viewID)
 	{
-		GameObject gameObject = Instantiate(level.gameObject);
-		gameObject.gameObject.SetActive(false);
-		LevelInfo component = gameObject.GetComponent<LevelInfo>();
+		GameObject copy = Instantiate(level.gameObject);
+		copy.SetActive(false);
+		LevelInfo newLevel = copy.GetComponent<LevelInfo>();
 		// The viewID is assigned before ownership is requested so every client refers to the new
 		// level by the same network ID.
-		component.GetComponent<PhotonView>().viewID = viewID;
-		component.RequestOwnerShip();
+		newLevel.GetComponent<PhotonView>().viewID = viewID;
+		newLevel.RequestOwnerShip();
 		GameObject player = MPGame.instance.player;
-		MPPhysicsController component2 = player.GetComponent<MPPhysicsController>();
-		CharacterParts component3 = player.GetComponent<CharacterParts>();
-		component3.Reset();
-		StartCoroutine(IChangeLevel(component));
-		StartCoroutine(IChangeBackground(component));
+		player.GetComponent<CharacterParts>().Reset();
+		StartCoroutine(IChangeLevel(newLevel));
+		StartCoroutine(IChangeBackground(newLevel));
 	}
 
 	private IEnumerator IChangeLevel(LevelInfo level)
@@ -130,7 +127,7 @@ public class MPLobby : Photon.MonoBehaviour
 		Loading
 	}
 
-	public MPLobby.GameState gameState;
+	public GameState gameState;
 	public static MPLobby instance;
 	public GameObject player;
 	private float gameStartTimer;
@@ -156,7 +153,7 @@ public class MPLobby : Photon.MonoBehaviour
 		instance = this;
 		// Each new player spawns 5 units higher than the last, e.g. with 2 players online the
 		// spawn is at y = 20, so the bodies do not overlap.
-		player = PhotonNetwork.Instantiate(skins[PlayerPrefs.GetInt("Skin")].name, new Vector3(0f, (float)(10 + PhotonNetwork.countOfPlayers * 5), 0f), Quaternion.identity, 0);
+		player = PhotonNetwork.Instantiate(skins[PlayerPrefs.GetInt("Skin")].name, new Vector3(0f, 10 + PhotonNetwork.countOfPlayers * 5, 0f), Quaternion.identity, 0);
 		player.GetComponent<MPCharacterController>().joyStick = joyStick;
 		PhotonNetwork.player.SetTeam(PunTeams.Team.none);
 	}
@@ -178,14 +175,14 @@ public class MPLobby : Photon.MonoBehaviour
 			gameStartTimer += Time.deltaTime;
 			waitingPlayers.text = "WAITING PLAYERS \n" + (int)(15f - gameStartTimer) + "s";
 		}
-		if (gameStartTimer >= 15f && gameState != MPLobby.GameState.Loading)
+		if (gameStartTimer >= 15f && gameState != GameState.Loading)
 		{
 			PhotonPlayer[] playerList = PhotonNetwork.playerList;
 			// If fewer than two players are present when time runs out, this client leaves and
 			// falls back to single play.
 			if (playerList.Length < 2)
 			{
-				gameState = MPLobby.GameState.Loading;
+				gameState = GameState.Loading;
 				this.StartSinglePlayer();
 				return;
 			}
@@ -195,19 +192,18 @@ public class MPLobby : Photon.MonoBehaviour
 			{
 				photonView.RPC("RPCStartGame", PhotonTargets.AllBuffered, new object[0]);
 				// Switching to Loading stops the start from being sent again on later frames.
-				gameState = MPLobby.GameState.Loading;
+				gameState = GameState.Loading;
 			}
 		}
 	}
 
 	public void PlayersState(bool actived, int levelID = 0)
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("Player");
-		for (int i = 0; i < array.Length; i++)
+		GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+		for (int i = 0; i < players.Length; i++)
 		{
-			MPPhysicsController component = array[i].GetComponent<MPPhysicsController>();
-			component.EnablePhysics();
-			array[i].GetComponent<CharacterParts>().StopReset();
+			players[i].GetComponent<MPPhysicsController>().EnablePhysics();
+			players[i].GetComponent<CharacterParts>().StopReset();
 		}
 	}
 
@@ -235,7 +231,7 @@ public class MPLobby : Photon.MonoBehaviour
 
 	public void StartingGame()
 	{
-		gameState = MPLobby.GameState.Starting;
+		gameState = GameState.Starting;
 		timerLabel.gameObject.SetActive(true);
 		waitingPlayers.gameObject.SetActive(false);
 	}
@@ -625,19 +621,19 @@ public class MPAutomatic : MPWeapon
 		if (!isUsed)
 		{
 			isUsed = true;
-			CharacterParts w = owner.transform.root.GetComponent<CharacterParts>();
+			CharacterParts parts = owner.transform.root.GetComponent<CharacterParts>();
 			MPCharacterWeapons wrs = owner.transform.root.GetComponent<MPCharacterWeapons>();
 
-			transform.position = w.rightHandUpper.transform.position;
-			transform.rotation = w.rightHandUpper.transform.rotation;
+			transform.position = parts.rightHandUpper.transform.position;
+			transform.rotation = parts.rightHandUpper.transform.rotation;
 			// The hand's transform is turned by -90 degrees on Z so the weapon points along the
 			// arm.
 			transform.rotation *= Quaternion.Euler(0f, 0f, -90f);
 
-			transform.SetParent(w.rightHandUpper.transform, true);
+			transform.SetParent(parts.rightHandUpper.transform, true);
 			transform.localPosition = offset;
 			GetComponent<Rigidbody2D>().isKinematic = true;
-			parentRb = w.rightHandUpper;
+			parentRb = parts.rightHandUpper;
 			isUsed = true;
 			allowShoot = true;
 			pickUpTrigger.SetActive(false);
@@ -687,7 +683,7 @@ public class MPBullet : Photon.MonoBehaviour
 	bool isUsed = false;
 	public int idOwner;
 
-	private Quaternion test;
+	private Quaternion lastRotation;
 
 	private void Start()
 	{
@@ -700,7 +696,7 @@ public class MPBullet : Photon.MonoBehaviour
 
 	private void Update()
 	{
-		test = transform.rotation;
+		lastRotation = transform.rotation;
 	}
 
 	/// <summary>
@@ -740,9 +736,9 @@ public class MPBullet : Photon.MonoBehaviour
 		GameObject o = PoolManager.SpawnObject((GameObject)Resources.Load("Effects/PlayerHit"));
 
 		o.transform.position = pos;
-		// test holds the rotation saved in the latest Update on this client, so the effect faces
-		// the way the local copy was flying.
-		o.transform.rotation = Quaternion.Euler(-test.eulerAngles.z, 90f, 0f);
+		// lastRotation is saved in the latest Update on this client, so the effect faces the way
+		// the local copy was flying.
+		o.transform.rotation = Quaternion.Euler(-lastRotation.eulerAngles.z, 90f, 0f);
 
 		ParticleSystem.MainModule main = o.GetComponent<ParticleSystem>().main;
 		CharacterColor cc = PhotonView.Find(viewID).GetComponent<CharacterColor>();
@@ -916,9 +912,6 @@ public class MPRocketLauncher : Weapon
 			parentRb.AddForce(-transform.right * recoil);
 		}
 
-		Vector3 dir = o.transform.position - transform.right * bulletSpeed;
-		float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
-
 		Debug.Log(transform.rotation);
 		rigid.transform.rotation = transform.rotation;
 	}
@@ -934,17 +927,17 @@ public class MPRocketLauncher : Weapon
 				return;
 			}
 			this.owner = player;
-			CharacterParts values = owner.transform.root.GetComponent<CharacterParts>();
+			CharacterParts parts = owner.transform.root.GetComponent<CharacterParts>();
 			CharacterWeapons wrs = owner.transform.root.GetComponent<CharacterWeapons>();
 
-			transform.position = values.rightHandUpper.transform.position;
-			transform.rotation = values.rightHandUpper.transform.rotation;
+			transform.position = parts.rightHandUpper.transform.position;
+			transform.rotation = parts.rightHandUpper.transform.rotation;
 			transform.rotation *= Quaternion.Euler(0f, 0f, -90f);
 
-			transform.SetParent(values.rightHandUpper.transform, true);
+			transform.SetParent(parts.rightHandUpper.transform, true);
 			transform.localPosition = offset;
 			GetComponent<Rigidbody2D>().isKinematic = true;
-			parentRb = values.rightHandUpper;
+			parentRb = parts.rightHandUpper;
 			used = true;
 			allowShoot = true;
 			pickUpTrigger.SetActive(false);
@@ -1012,7 +1005,7 @@ public class MoneyLabelUpdater : MonoBehaviour
 		while (true)
 		{
 			// Re-reads the stored money once a second instead of every frame.
-			moneyLabel.text = PlayerPrefs.GetInt("Money").ToString() + string.Empty;
+			moneyLabel.text = PlayerPrefs.GetInt("Money").ToString();
 			yield return new WaitForSeconds(1f);
 		}
 	}
