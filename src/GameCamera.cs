@@ -4,9 +4,9 @@ public class GameCamera : MonoBehaviour
 {
 	private Camera cam;
 	/// <summary>
-	/// savePos is the current shaken rest point; savePos2 is the fixed home it decays back to.
+	/// savePos is the current shaken rest point; homePos is the fixed home it decays back to.
 	/// </summary>
-	private Vector3 savePos, savePos2;
+	private Vector3 savePos, homePos;
 	public static GameCamera instance;
     public bool moveToPos;
     public Vector3 movePos;
@@ -16,7 +16,7 @@ public class GameCamera : MonoBehaviour
 		instance = this;
 		cam = GetComponent<Camera>();
 		savePos = transform.position;
-		savePos2 = savePos;
+		homePos = savePos;
 	}
 
 	public void Update()
@@ -28,7 +28,7 @@ public class GameCamera : MonoBehaviour
         else
         {
 		    transform.position = Vector3.Lerp(transform.position, savePos, Time.deltaTime * 5f);
-		    savePos = Vector3.Lerp(savePos, savePos2, Time.deltaTime * 5f);
+		    savePos = Vector3.Lerp(savePos, homePos, Time.deltaTime * 5f);
         }
 	}
 

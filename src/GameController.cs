@@ -54,7 +54,7 @@ public class GameController : MonoBehaviour
 
         PhotonNetwork.AuthValues = new AuthenticationValues();
         // Two random numbers joined into a user id, not stable across launches.
-        PhotonNetwork.AuthValues.UserId = UnityEngine.Random.Range(0, 10000000).ToString() + string.Empty + UnityEngine.Random.Range(0, 10000000).ToString();
+        PhotonNetwork.AuthValues.UserId = UnityEngine.Random.Range(0, 10000000).ToString() + UnityEngine.Random.Range(0, 10000000).ToString();
         PhotonNetwork.autoJoinLobby = false;
         PhotonNetwork.automaticallySyncScene = false;
         PhotonNetwork.ConnectUsingSettings("0.2");

@@ -60,8 +60,8 @@ public class MPGame : Photon.MonoBehaviour
         // Only the master fills seats, so bots are not created once per client.
         if (PhotonNetwork.isMasterClient)
         {
-            var num = PhotonNetwork.playerList.Length;
-            for (int i = 0; i < 4 - num; i++)
+            var humans = PhotonNetwork.playerList.Length;
+            for (int i = 0; i < 4 - humans; i++)
             {
                 // Seats are numbered 4 down to 1 so bots take the highest seats. With 2 players,
                 // bots get seats 4 and 3.
@@ -71,8 +71,8 @@ public class MPGame : Photon.MonoBehaviour
                        Quaternion.identity, 0, data);
                 characters.Add(enemy);
 
-                var chColor1 = enemy.GetComponent<CharacterColor>();
-                if (chColor1 != null)
+                var botColor = enemy.GetComponent<CharacterColor>();
+                if (botColor != null)
                 {
                     enemy.GetComponent<CharacterColor>().SetColor((int)data[0] - 1);
                 }
@@ -364,9 +364,9 @@ public class MPGame : Photon.MonoBehaviour
         characters.AddRange(players);
         for (int i = 0; i < characters.Count; i++)
         {
-            MPCharacterParams mPCharacterParams = characters[i].GetComponent<MPCharacterParams>();
-            mPCharacterParams.Reset();
-            charParams.Add(mPCharacterParams);
+            MPCharacterParams chParams = characters[i].GetComponent<MPCharacterParams>();
+            chParams.Reset();
+            charParams.Add(chParams);
         }
         gameState = GameState.InGame;
 
@@ -384,16 +384,16 @@ public class MPGame : Photon.MonoBehaviour
         {
             for (int i = 0; i < players.Length; i++)
             {
-                MPPhysicsController MPPhysController = players[i].GetComponent<MPPhysicsController>();
+                MPPhysicsController physController = players[i].GetComponent<MPPhysicsController>();
 
-                MPPhysController.DisablePhysics();
+                physController.DisablePhysics();
 
                 int playerID = PhotonNetwork.playerList[i].ID;
 
                 // Here spawn points are indexed by the raw player ID, unlike the "- 1" used by
                 // MPPhysicsController.
                 Vector3 startPos = currentLevel.spawnPoints[playerID].position;
-                MPPhysController.Move(startPos);
+                physController.Move(startPos);
                 players[i].GetComponent<CharacterParts>().Reset();
             }
         }
@@ -401,8 +401,8 @@ public class MPGame : Photon.MonoBehaviour
         {
             for (int i = 0; i < players.Length; i++)
             {
-                MPPhysicsController MPPhysController = players[i].GetComponent<MPPhysicsController>();
-                MPPhysController.EnablePhysics();
+                MPPhysicsController physController = players[i].GetComponent<MPPhysicsController>();
+                physController.EnablePhysics();
                 players[i].GetComponent<CharacterParts>().StopReset();
             }
         }

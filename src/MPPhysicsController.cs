@@ -96,19 +96,16 @@ public class MPPhysicsController : Photon.MonoBehaviour
 
         if (!actived)
         {
-            var MPPhysController = (gameObject.GetComponent<MPPhysicsController>());
-
-            MPPhysController.DisablePhysics();
+            DisablePhysics();
 
             Debug.Log("Player ID " + playerID);
             Vector3 startPos = MPGame.instance.currentLevel.spawnPoints[(playerID-1) % MPGame.instance.currentLevel.spawnPoints.Length].position;
-            MPPhysController.Move(startPos);
+            Move(startPos);
             gameObject.GetComponent<CharacterParts>().Reset();
         }
         else
         {
-            MPPhysicsController MPPhysController = (gameObject.GetComponent<MPPhysicsController>());
-            MPPhysController.EnablePhysics();
+            EnablePhysics();
             gameObject.GetComponent<CharacterParts>().StopReset();
         }
     }

@@ -13,7 +13,7 @@ public class SettingsEditor : MonoBehaviour {
 	}
 
 	void Start() {
-		effectToogle.isOn = PlayerPrefs.GetInt("Effects") == 0 ? true : false;
+		effectToogle.isOn = PlayerPrefs.GetInt("Effects") == 0;
 	}
 
 	public void ChangeEffects() {
